@@ -789,6 +789,7 @@ namespace CommonSQLDramevel
                 t_TICKET_INFO.TicketCode = (string)sqlDataReader["チケットコード"];
                 t_TICKET_INFO.TicketName = (string)sqlDataReader["チケット名"];
                 t_TICKET_INFO.TicketPatternCode = (string)sqlDataReader["チケットパターンコード"];
+                t_TICKET_INFO.TicketPatternName = (sqlDataReader["パターン名"] is DBNull) ? "" : (string)sqlDataReader["パターン名"];
                 t_TICKET_INFO.Purchase = (decimal)(int)sqlDataReader["購入計"];
                 t_TICKET_INFO.Remain = (decimal)(int)sqlDataReader["残計"];
                 t_TICKET_INFO.Recovery = (decimal)(int)sqlDataReader["回収計"];
