@@ -27,7 +27,7 @@ if [ "$(id -u)" = 0 ]; then
 fi
 standin=
 cleanup() {
-    [ -n "$standin" ] && kill "$standin" 2>/dev/null
+    [ -z "$standin" ] || kill "$standin" 2>/dev/null || true
     "${as_postgres[@]}" "$pg_bin/pg_ctl" -D "$work/data" -m fast stop >/dev/null 2>&1 || true
     rm -rf "$work"
 }
