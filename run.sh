@@ -44,7 +44,10 @@ for catalog in Dramevel DramevelNinsho DramevelWeb; do
     [ "$mode" = example ] && scripts=$scripts,example/$catalog.sql
     catalogs+=("$catalog=$scripts")
 done
-dotnet build stubs/SqlServer -c Release -o "$work/standin" -nologo -v q >/dev/null
+build() {
+    dotnet build "$@" -nologo -v q >"$work/build.log" 2>&1 || { cat "$work/build.log" >&2; return 1; }
+}
+build stubs/SqlServer -c Release -o "$work/standin"
 dotnet "$work/standin/SqlServer.dll" "Host=$work;Port=5433;Username=postgres" "${catalogs[@]}" >"$work/standin.log" 2>&1 &
 standin=$!
 until grep -q listening "$work/standin.log"; do
@@ -58,6 +61,6 @@ done
 if [ "$mode" = test ]; then
     dotnet test tests/CommonSQLDramevel.Tests -nologo
 else
-    dotnet build example -nologo -v q >/dev/null
+    build example
     mono example/bin/Debug/net48/Example.exe "$@"
 fi
