@@ -1,5 +1,5 @@
 // SQL Server のスタンドイン: 1 接続分の TDS 7.4(MS-TDS)。
-// PRELOGIN(暗号化なし)、LOGIN7、SQL バッチ、RPC sp_executesql、トランザクション要求、ATTENTION を扱う。
+// PRELOGIN(暗号化なし)、LOGIN7、SQL バッチ、RPC sp_executesql、トランザクション要求を扱う。
 using System.Net.Sockets;
 using System.Numerics;
 using System.Text;
@@ -52,7 +52,6 @@ sealed class TdsSession
                     case 0x01: Execute(w, Encoding.Unicode.GetString(data, HeadersLength(data), data.Length - HeadersLength(data)), new List<NpgsqlParameter>(), true); break;
                     case 0x03: Rpc(w, data); break;
                     case 0x0E: Transaction(w, data); break;
-                    case 0x06: Done(w, 0x20, 0, 0); break;
                     default: Error(w, "unsupported TDS message type " + type); break;
                 }
                 Send(output.ToArray());
@@ -186,7 +185,7 @@ sealed class TdsSession
                 }
             }
         }
-        catch (Exception e) when (e is NotSupportedException)
+        catch (NotSupportedException e)
         {
             Error(w, e.Message);
             return;
@@ -205,28 +204,13 @@ sealed class TdsSession
                 p++;
                 length = data[p++];
                 p += length;
-                switch (length)
-                {
-                    case 0: return null;
-                    case 1: return (int)data[p - 1];
-                    case 2: return (int)BitConverter.ToInt16(data, p - 2);
-                    case 4: return BitConverter.ToInt32(data, p - 4);
-                    default: type = NpgsqlDbType.Bigint; return BitConverter.ToInt64(data, p - 8);
-                }
+                return length == 0 ? null : (object)BitConverter.ToInt32(data, p - 4);
             case 0x6F: // DATETIMN
                 type = NpgsqlDbType.Timestamp;
                 p++;
                 length = data[p++];
                 p += length;
-                if (length == 0)
-                {
-                    return null;
-                }
-                if (length == 4)
-                {
-                    return BaseDate.AddDays(BitConverter.ToUInt16(data, p - 4)).AddMinutes(BitConverter.ToUInt16(data, p - 2));
-                }
-                return BaseDate.AddDays(BitConverter.ToInt32(data, p - 8)).AddTicks(BitConverter.ToUInt32(data, p - 4) * 100000L / 3);
+                return length == 0 ? null : BaseDate.AddDays(BitConverter.ToInt32(data, p - 8)).AddTicks(BitConverter.ToUInt32(data, p - 4) * 100000L / 3);
             case 0xE7: // NVARCHAR
                 type = NpgsqlDbType.Text;
                 ushort maxLength = BitConverter.ToUInt16(data, p);
@@ -358,16 +342,16 @@ sealed class TdsSession
         Done(w, 0x11, rows.Count, 0xC1);
     }
 
-    // SQL Server の型: int, real, float, decimal, datetime, nvarchar
+    // SQL Server の型: int(COUNT・SUM の bigint も), real, decimal, datetime, nvarchar
     static void TypeInfo(BinaryWriter w, Type type, byte scale)
     {
-        if (type == typeof(short) || type == typeof(int) || type == typeof(long))
+        if (type == typeof(int) || type == typeof(long))
         {
             w.Write(new byte[] { 0x26, 4 });
         }
-        else if (type == typeof(float) || type == typeof(double))
+        else if (type == typeof(float))
         {
-            w.Write(new byte[] { 0x6D, (byte)(type == typeof(float) ? 4 : 8) });
+            w.Write(new byte[] { 0x6D, 4 });
         }
         else if (type == typeof(decimal))
         {
@@ -389,7 +373,7 @@ sealed class TdsSession
     {
         if (value is DBNull)
         {
-            if (type == typeof(short) || type == typeof(int) || type == typeof(long) || type == typeof(float) || type == typeof(double) || type == typeof(decimal) || type == typeof(DateTime))
+            if (type == typeof(int) || type == typeof(long) || type == typeof(float) || type == typeof(decimal) || type == typeof(DateTime))
             {
                 w.Write((byte)0);
             }
@@ -401,17 +385,13 @@ sealed class TdsSession
         }
         switch (value)
         {
-            case short or int or long:
+            case int or long:
                 w.Write((byte)4);
                 w.Write(Convert.ToInt32(value));
                 break;
             case float real:
                 w.Write((byte)4);
                 w.Write(real);
-                break;
-            case double number:
-                w.Write((byte)8);
-                w.Write(number);
                 break;
             case decimal amount:
                 byte[] magnitude = new byte[16];
