@@ -57,7 +57,7 @@ sealed class TdsSession
                 Send(output.ToArray());
             }
         }
-        catch (Exception e) when (e is IOException || e is EndOfStreamException || e is ObjectDisposedException)
+        catch (IOException)
         {
         }
         finally
