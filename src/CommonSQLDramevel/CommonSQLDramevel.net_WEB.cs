@@ -310,6 +310,7 @@ namespace CommonSQLDramevel
             m_sqlConnection_WEB.Open();
 
             sqlCommand.Connection = m_sqlConnection_WEB;
+            sqlCommand.Transaction = m_sqlConnection_WEB.BeginTransaction();
             sqlCommand.Parameters.AddWithValue("@TenpoCode", m_TenpoCode ?? "");
             sqlCommand.Parameters.AddWithValue("@YoyakuCode", YOYAKUCODE ?? "");
             sqlCommand.Parameters.AddWithValue("@KokyakuCode", KOKYAKUCODE ?? "");
@@ -355,6 +356,8 @@ namespace CommonSQLDramevel
 
             sqlCommand.CommandText = SQLSelect;
             iRtn = sqlCommand.ExecuteNonQuery();
+            sqlCommand.Transaction.Commit();
+            m_sqlConnection_WEB.Close();
 
             return iRtn;
         }
@@ -552,6 +555,7 @@ namespace CommonSQLDramevel
                         break;
 
                     bMIRAITEN = false;
+                    m_sqlConnection_WEB.Close();
                     return true;
                 }
                 break;
@@ -584,6 +588,7 @@ namespace CommonSQLDramevel
                         break;
 
                     bMIRAITEN = false;
+                    m_sqlConnection_WEB.Close();
                     return true;
                 }
                 break;
@@ -612,6 +617,7 @@ namespace CommonSQLDramevel
                 if ((int)sqlDataReader["予約数"] > KAISUU)
                 {
                     bMIRAITEN = false;
+                    m_sqlConnection_WEB.Close();
                     return true;
                 }
                 break;
@@ -922,7 +928,7 @@ namespace CommonSQLDramevel
                 int.Parse(tSHOPMASTERWEB.OpenTime) <= System.DateTime.Now.Hour && int.Parse(tSHOPMASTERWEB.CloseTime) > System.DateTime.Now.Hour &&
                 (System.DateTime)sqlDataReader["開始日時"] <= System.DateTime.Now)
                 {
-                    if (RegularHoliday != "")
+                    if (RegularHoliday == "")
                     {
                         CommunicationState = false;
                     }

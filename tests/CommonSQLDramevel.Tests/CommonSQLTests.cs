@@ -73,10 +73,14 @@ namespace CommonSQLDramevel.Tests
             AddReservation(code, "C010", date);
             TestDb.Query(TestDb.Shop, "INSERT INTO 予約施術 (予約コード) VALUES (@p0), (@p0)", code);
 
-            Assert.Equal(2, new CommonSQL().DeleteYoyakuInfoSQL(code, "C010"));
+            CommonSQL commonSQL = new CommonSQL();
+            T_MANAGEMENT tMANAGEMENT = default(T_MANAGEMENT);
+
+            Assert.Equal(2, commonSQL.DeleteYoyakuInfoSQL(code, "C010"));
+            Assert.True(commonSQL.GetManagementSQL(ref tMANAGEMENT)); // 接続は閉じてある
 
             object[] cancel = TestDb.Query(TestDb.Shop, "SELECT 予約コード, 顧客コード, 予約日, 予約時間, 来店時間, キャンセル日 FROM 予約キャンセルテーブル WHERE 顧客コード = 'C010'").Single();
-            Assert.Equal(new object[] { date.ToString("yyyyMMdd") + "0006", "C010", date, new DateTime(1900, 1, 1, 10, 0, 0), new DateTime(1900, 1, 1), DateTime.Today }, cancel);
+            Assert.Equal(new object[] { date.ToString("yyyyMMdd") + "0006", "C010", date, new DateTime(1900, 1, 1, 10, 0, 0), DBNull.Value, DateTime.Today }, cancel);
             object[] history = TestDb.Query(TestDb.Shop, "SELECT 更新予約コード, 顧客コード, 更新区分 FROM 予約更新履歴テーブル WHERE 予約コード = @p0", code).Single();
             Assert.Equal(new object[] { m_today + "0001", "C010", "2" }, history);
             Assert.Empty(TestDb.Query(TestDb.Shop, "SELECT 予約コード FROM 予約テーブル WHERE 予約コード = @p0 UNION SELECT 予約コード FROM 予約施術 WHERE 予約コード = @p0", code));

@@ -36,7 +36,11 @@ namespace CommonSQLDramevel.Tests
             TestDb.Query(TestDb.Web, "DELETE FROM WEB予約更新確認テーブル; INSERT INTO WEB予約更新確認テーブル (店舗コード, 更新FLG, 更新日) VALUES ('T001', '0', NULL)");
             string code = TestDb.AddWebReservation("0201", "C300", DateTime.Today.AddDays(3).AddHours(10), "1101");
 
-            Assert.Equal(1, new CommonSQL_WEB().DeleteYoyakuInfoSQL(code, "C300"));
+            CommonSQL_WEB commonSQL_WEB = new CommonSQL_WEB();
+            T_SYSTEMMANAGE tSYSTEMMANAGE = default(T_SYSTEMMANAGE);
+
+            Assert.Equal(1, commonSQL_WEB.DeleteYoyakuInfoSQL(code, "C300"));
+            Assert.True(commonSQL_WEB.GetSystemManageSQL(ref tSYSTEMMANAGE)); // 接続は閉じてある
 
             object[] deleted = TestDb.Query(TestDb.Web, "SELECT 顧客コード, 予約日, 予約取得日時, 更新日時 FROM WEB予約削除テーブル WHERE 予約コード = @p0", code).Single();
             Assert.Equal(new object[] { "C300", DateTime.Today.AddDays(3), DBNull.Value }, deleted.Take(3));
@@ -61,11 +65,14 @@ namespace CommonSQLDramevel.Tests
             }
             bool bMIRAITEN = !mayBook;
             bool bKIGENGAI = false;
+            CommonSQL_WEB commonSQL_WEB = new CommonSQL_WEB();
+            T_SYSTEMMANAGE tSYSTEMMANAGE = default(T_SYSTEMMANAGE);
 
-            Assert.True(new CommonSQL_WEB().GetLastRaitenSQL(customerCode, yoyakuKanou, 1, DateTime.Today.AddDays(5).ToString("yyyy/MM/dd"), DateTime.Today.AddDays(20).ToString("yyyy/MM/dd"), ref bMIRAITEN, ref bKIGENGAI));
+            Assert.True(commonSQL_WEB.GetLastRaitenSQL(customerCode, yoyakuKanou, 1, DateTime.Today.AddDays(5).ToString("yyyy/MM/dd"), DateTime.Today.AddDays(20).ToString("yyyy/MM/dd"), ref bMIRAITEN, ref bKIGENGAI));
 
             Assert.Equal(mayBook, bMIRAITEN);
             Assert.Equal(outsidePeriod, bKIGENGAI);
+            Assert.True(commonSQL_WEB.GetSystemManageSQL(ref tSYSTEMMANAGE)); // どの判定でも接続は閉じてある
         }
 
         [Fact]

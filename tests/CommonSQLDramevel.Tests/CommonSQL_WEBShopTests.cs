@@ -93,12 +93,13 @@ namespace CommonSQLDramevel.Tests
         }
 
         [Theory]
-        [InlineData(-180, false)] // 3 時間前から処理中のまま: 止まっている
-        [InlineData(0, true)]     // 今処理を始めた
-        public void GetCommunicationStateSQL_TakesAStaleProcessingRowOnAHolidayAsStopped(int startedMinutes, bool expected)
+        [InlineData(-180, false, false)] // 営業日に 3 時間前から処理中のまま: 止まっている
+        [InlineData(-180, true, true)]   // 定休日は止まっていても稼働とみなす
+        [InlineData(0, false, true)]     // 今処理を始めた
+        public void GetCommunicationStateSQL_TakesAStaleProcessingRowOnAWorkingDayAsStopped(int startedMinutes, bool holiday, bool expected)
         {
             TestDb.Query(TestDb.Web, "INSERT INTO 処理中テーブル (ID, 開始日時) VALUES ('T001', @p0); INSERT INTO 定休日登録テーブル (店舗コード, 定休日) VALUES ('T001', @p1)",
-                DateTime.Now.AddMinutes(startedMinutes), m_today);
+                DateTime.Now.AddMinutes(startedMinutes), holiday ? m_today : DateTime.Today.AddDays(1).ToString("yyyyMMdd"));
             bool communicationState = !expected;
 
             Assert.True(new CommonSQL_WEB().GetCommunicationStateSQL(ref communicationState));

@@ -58,7 +58,7 @@ namespace CommonSQLDramevel
         private static string AddParameter(SqlCommand command, object value)
         {
             string weName = "@p" + command.Parameters.Count.ToString();
-            command.Parameters.AddWithValue(weName, Convert.ToString(value));
+            command.Parameters.AddWithValue(weName, value ?? "");
             return weName;
         }
 
@@ -880,6 +880,7 @@ namespace CommonSQLDramevel
                 weCommand.CommandText = weSQL;
                 weFlg = weCommand.ExecuteNonQuery();
             }
+            m_sqlConnection.Close();
 
             return weFlg;
         }
