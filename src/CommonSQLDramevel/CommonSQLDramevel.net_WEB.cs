@@ -6,10 +6,10 @@ namespace CommonSQLDramevel
 {
     public class CommonSQL_WEB
     {
-        private CommonDB.CommonDBConnection m_commomDB_WEB_Ninsho;
+        private CommonDB.CommonDBConnection m_commonDB_WEB_Ninsho;
         private string m_ConnectStringSQL_WEB_Ninsho;
         private SqlConnection m_sqlConnection_WEB_Ninsho;
-        private CommonDB.CommonDBConnection m_commomDB_WEB;
+        private CommonDB.CommonDBConnection m_commonDB_WEB;
         private string m_ConnectStringSQL_WEB;
         private SqlConnection m_sqlConnection_WEB;
         private string m_TenpoCode;
@@ -26,8 +26,8 @@ namespace CommonSQLDramevel
             commonSQL.GetManagementSQL(ref tMANAGEMENT);
             m_TenpoCode = tMANAGEMENT.MemberNo;
 
-            m_commomDB_WEB_Ninsho = new CommonDB.CommonDBConnection();
-            m_ConnectStringSQL_WEB_Ninsho = m_commomDB_WEB_Ninsho.GetDramevelSQLConnectionStringWEB_Ninsho();
+            m_commonDB_WEB_Ninsho = new CommonDB.CommonDBConnection();
+            m_ConnectStringSQL_WEB_Ninsho = m_commonDB_WEB_Ninsho.GetDramevelSQLConnectionStringWEB_Ninsho();
             m_sqlConnection_WEB_Ninsho = new SqlConnection();
             SqlCommand sqlCommand = new SqlCommand();
             m_sqlConnection_WEB_Ninsho.ConnectionString = m_ConnectStringSQL_WEB_Ninsho;
@@ -52,8 +52,8 @@ namespace CommonSQLDramevel
             }
             m_sqlConnection_WEB_Ninsho.Close();
 
-            m_commomDB_WEB = new CommonDB.CommonDBConnection();
-            m_ConnectStringSQL_WEB = m_commomDB_WEB.GetDramevelSQLConnectionStringWEB(ServerName, DBName);
+            m_commonDB_WEB = new CommonDB.CommonDBConnection();
+            m_ConnectStringSQL_WEB = m_commonDB_WEB.GetDramevelSQLConnectionStringWEB(ServerName, DBName);
             m_sqlConnection_WEB = new SqlConnection();
         }
 

@@ -7,7 +7,7 @@ namespace CommonSQLDramevel
 {
     public class CommonSQL
     {
-        private CommonDB.CommonDBConnection m_commomDB;
+        private CommonDB.CommonDBConnection m_commonDB;
 
         private string m_ConnectStringSQL;                              // データベース接続文字列
         private SqlConnection m_sqlConnection;                          // データベース Connectオブジェクト
@@ -15,10 +15,10 @@ namespace CommonSQLDramevel
         public CommonSQL()
         {
             // 接続オブジェクト生成
-            m_commomDB = new CommonDB.CommonDBConnection();
+            m_commonDB = new CommonDB.CommonDBConnection();
 
             // 接続文字列取得
-            m_ConnectStringSQL = m_commomDB.GetDramevelSQLConnectionString();
+            m_ConnectStringSQL = m_commonDB.GetDramevelSQLConnectionString();
 
             // 接続オブジェクト生成
             m_sqlConnection = new SqlConnection();
