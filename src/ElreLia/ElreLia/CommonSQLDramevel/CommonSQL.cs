@@ -194,7 +194,7 @@ namespace CommonSQLDramevel
             Boolean weYoyakuCancelMaxFlg = false;   // 予約キャンセルコード最大値フラグ
             string weYoyakuMax = "";                // 予約コード最大値
             string weYoyakuCancelMax = "";          // 予約キャンセルコード最大値
-            string weHairyo = "";                   // 採番する予約コード
+            string weSaibanCode = "";               // 採番する予約コード
             string weNo = "";                       // 予約更新履歴NO
 
             SqlCommand weCommand = new SqlCommand();
@@ -280,27 +280,27 @@ namespace CommonSQLDramevel
             {
                 if (int.Parse(weYoyakuMax.Substring(8)) > int.Parse(weYoyakuCancelMax.Substring(8)))
                 {
-                    weHairyo = weYoyakuMax;
+                    weSaibanCode = weYoyakuMax;
                 }
                 else
                 {
-                    weHairyo = weYoyakuCancelMax;
+                    weSaibanCode = weYoyakuCancelMax;
                 }
             }
             else if (weYoyakuMaxFlg)
             {
-                weHairyo = weYoyakuMax;
+                weSaibanCode = weYoyakuMax;
             }
             else if (weYoyakuCancelMaxFlg)
             {
-                weHairyo = weYoyakuCancelMax;
+                weSaibanCode = weYoyakuCancelMax;
             }
 
             // 予約キャンセルテーブルに追加
-            if (weHairyo != "")
+            if (weSaibanCode != "")
             {
                 // 採番
-                weHairyo = weHairyo.Substring(0, 8) + (int.Parse(weHairyo.Substring(8)) + 1).ToString().PadLeft(4, '0');
+                weSaibanCode = weSaibanCode.Substring(0, 8) + (int.Parse(weSaibanCode.Substring(8)) + 1).ToString().PadLeft(4, '0');
                 weCommand = new SqlCommand();
                 // SQL文
                 string weSQL = " SELECT * FROM 予約テーブル WHERE 予約コード = " + AddParameter(weCommand, YOYAKUCODE) + ";";
@@ -405,7 +405,7 @@ namespace CommonSQLDramevel
                     weSQL = weSQL + " )";
                     weSQL = weSQL + " VALUES";
                     weSQL = weSQL + " (";
-                    weSQL = weSQL + " " + AddParameter(weCommand, weHairyo) + ",";
+                    weSQL = weSQL + " " + AddParameter(weCommand, weSaibanCode) + ",";
                     weSQL = weSQL + " " + AddParameter(weCommand, weDataReader["顧客コード"]) + ",";
                     weSQL = weSQL + " " + AddParameter(weCommand, weDataReader["顧客名"]) + ",";
                     weSQL = weSQL + " " + AddParameter(weCommand, weDataReader["予約日"]) + ",";
