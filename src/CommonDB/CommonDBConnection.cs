@@ -39,8 +39,7 @@ namespace CommonDB
             builder.ConnectTimeout = 10;
             builder.UserID = "TenpoLoginID";
             builder.Password = "<PASSWORD>";
-            string connectionString = builder.ConnectionString + ";";
-            return connectionString;
+            return builder.ConnectionString + ";";
         }
 
     }

@@ -796,10 +796,10 @@ namespace CommonSQLDramevel
                 t_TICKET_INFO.TicketName = (string)sqlDataReader["チケット名"];
                 t_TICKET_INFO.TicketPatternCode = (string)sqlDataReader["チケットパターンコード"];
                 t_TICKET_INFO.TicketPatternName = (sqlDataReader["パターン名"] is DBNull) ? "" : (string)sqlDataReader["パターン名"];
-                t_TICKET_INFO.Purchase = (decimal)(int)sqlDataReader["購入計"];
-                t_TICKET_INFO.Remain = (decimal)(int)sqlDataReader["残計"];
-                t_TICKET_INFO.Recovery = (decimal)(int)sqlDataReader["回収計"];
-                t_TICKET_INFO.Refund = (decimal)(int)sqlDataReader["返金計"];
+                t_TICKET_INFO.Purchase = (int)sqlDataReader["購入計"];
+                t_TICKET_INFO.Remain = (int)sqlDataReader["残計"];
+                t_TICKET_INFO.Recovery = (int)sqlDataReader["回収計"];
+                t_TICKET_INFO.Refund = (int)sqlDataReader["返金計"];
                 if (sqlDataReader["有効期限"] is DBNull)
                 {
                     t_TICKET_INFO.ExpirationDate = null;

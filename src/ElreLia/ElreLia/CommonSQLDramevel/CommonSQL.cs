@@ -80,7 +80,7 @@ namespace CommonSQLDramevel
                 command.Transaction = transaction;
                 weFlg = true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 weFlg = false;
             }
