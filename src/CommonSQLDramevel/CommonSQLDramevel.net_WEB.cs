@@ -115,7 +115,6 @@ namespace CommonSQLDramevel
                 tSHOPMASTERWEB.ReserveCancelStartPossibleDate = (sqlDataReader["予約キャンセル開始可能日"] is DBNull) ? 0 : (int)sqlDataReader["予約キャンセル開始可能日"];
                 tSHOPMASTERWEB.ReserveCancelStartPossibleTime = (sqlDataReader["予約キャンセル開始可能時間"] is DBNull) ? 0 : (int)sqlDataReader["予約キャンセル開始可能時間"];
                 tSHOPMASTERWEB.ReserveCancelStartPossibleFlg = (sqlDataReader["予約店舗キャンセル可能FLG"] is DBNull) ? "" : (string)sqlDataReader["予約店舗キャンセル可能FLG"];
-                tSHOPMASTERWEB.ReserveCancelStartPossibleDate = (sqlDataReader["予約キャンセル開始可能日"] is DBNull) ? 0 : (int)sqlDataReader["予約キャンセル開始可能日"];
                 tSHOPMASTERWEB.OpenTime = (sqlDataReader["開店時間"] is DBNull) ? "8" : (string)sqlDataReader["開店時間"];
                 tSHOPMASTERWEB.CloseTime = (sqlDataReader["閉店時間"] is DBNull) ? "23" : (string)sqlDataReader["閉店時間"];
                 tSHOPMASTERWEB.WebReserveFlg = (sqlDataReader["WEB予約FLG"] is DBNull) ? "" : (string)sqlDataReader["WEB予約FLG"];
