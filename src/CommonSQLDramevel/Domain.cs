@@ -183,7 +183,7 @@ namespace CommonSQLDramevel
         public string YoyakuTime;
 
         /// <summary>
-        /// 予約ファンス人数
+        /// 予約分数
         /// </summary>
         public int YoyakuFunsuu;
 
